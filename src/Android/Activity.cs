@@ -70,7 +70,7 @@ namespace Android
 
                     try
                     {
-                        var selectedDoc = publications[(int)args.Position];
+                        var selectedDoc = gridAdapter.publications[(int)args.Position];
 
                         var activity2 = new Intent(this, typeof(Viewer));
                         activity2.PutExtra("fileName", selectedDoc.FileName);
@@ -384,7 +384,7 @@ namespace Android
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
 
             mDrawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
-            navigationView = FindViewById<NavigationView>(Resource.Id.left_drawer);
+            navigationView = FindViewById<NavigationView>(Resource.Id.nav_view);
             navigationView.NavigationItemSelected += delegate (object sender, NavigationView.NavigationItemSelectedEventArgs e)
             {
                 mDrawerLayout.CloseDrawers();

@@ -202,10 +202,4 @@ namespace Android
     {
         void OnDefAdded(String headWord);
     }
-
-    interface SwipeListener
-    {
-        void onSwipeLeft();
-        void onSwipeRight();
-    }
 }

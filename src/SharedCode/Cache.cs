@@ -9,7 +9,7 @@ namespace SharedCode
     /// Annotated copies of pages in the cache folder. A copy's file name encodes the page's URL,
     /// and a base element in the copy keeps the page's relative links pointing at the original.
     /// </summary>
-    public static class Cache
+    public class Cache
     {
         /// <summary>
         /// The cache folder; the app sets it at start.
