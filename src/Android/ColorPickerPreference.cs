@@ -78,9 +78,9 @@ namespace Android
         protected override void OnDialogClosed(bool positiveResult)
         {
 
-            // hexColor is set only by a colour change, so OK without moving the picker passes
-            // null.
-            if (positiveResult && this.CallChangeListener(hexColor))
+            // hexColor is set only by a colour change, so OK without moving the picker keeps the
+            // colour as it was.
+            if (positiveResult && hexColor != null && this.CallChangeListener(hexColor))
             {
                 this.setValue(hexColor);
             }

@@ -352,7 +352,7 @@ namespace Android.App
                     string shown = view.Show();
                     if (!string.IsNullOrEmpty(shown))
                     {
-                        screen.Append((view.Id == 0 ? "" : "#" + ResourceName("Id", view.Id) + " ") + shown + "\n");
+                        screen.Append(((view.Id == 0 ? "" : "#" + ResourceName("Id", view.Id) + " ") + shown).TrimStart('\n') + "\n");
                     }
                 }
             }
