@@ -77,5 +77,32 @@ public class DictionaryTests
         Assert.Empty(query.getDictionaries());
         Assert.True(query.getCurrentDictionary().IsLatest);
         Assert.ThrowsAny<System.Exception>(() => dictionaries.DownloadAndInsertEntriesAsync(English).GetAwaiter().GetResult());
+    
+    }
+
+    [Fact]
+    public void DownloadFromTheServerRaisesProgressInsertsEntriesAndSetsTheFlags()
+    {
+        TestApp.EnsureServer();
+        Dictionaries.ServerUrl = TestApp.ServerUrl;
+        var query = NewQuery();
+        var dictionaries = new Dictionaries(query);
+        Assert.Equal(new[] { "Chinese - English", "Chinese - German" }, query.getDictionaries().Select(d => d.Name));
+        var german = query.getDictionaries()[1];
+        Assert.False(german.IsDownloaded || german.IsLatest);
+
+        int progress = 0;
+        dictionaries.DownloadProgressChange += (sender, e) => progress = e.ProgressPercentage;
+        dictionaries.DownloadAndInsertEntriesAsync(german).GetAwaiter().GetResult();
+        Assert.Equal(100, progress);
+        german = query.getDictionaries()[1];
+        Assert.True(german.IsDownloaded && german.IsLatest);
+        Assert.Equal(1, german.Version);
+        query.setCurrentDictionary("zh-de");
+        Assert.Equal("Freund", query.getPrimaryEntry("朋友").Definition);
+
+        query.saveDictionary(new LangDictionary { Code = "zh-de", Name = "old", Version = 0, IsDownloaded = true, IsLatest = true, IsSelected = true });
+        new Dictionaries(query);
+        Assert.False(query.getCurrentDictionary().IsLatest);
     }
 }

@@ -222,7 +222,8 @@ namespace Android.Webkit
         /// </summary>
         internal void Click(string text)
         {
-            var element = Document.Body.QuerySelectorAll("*").Last(e => e.TextContent.Trim() == text);
+            var element = Document.Body.QuerySelectorAll("*").FirstOrDefault(e => e.TextContent.Trim() == text && !e.Children.Any(c => c.TextContent.Trim() == text))
+                ?? throw new ArgumentException("no " + text + " on the page");
             element.Dispatch(new Event("click", true, true));
         }
 
