@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android;
 using Android.App;
+using Android.Views;
 using Android.Webkit;
 using SharedCode;
 using Xunit;
@@ -207,5 +209,29 @@ public class AppTests
         Assert.Equal(new[] { "3 Line Document" }, host.Printer.Jobs);
         host.Command("menu MenuViewCovers");
         Assert.IsType<MainActivity>(Assert.Single(host.Stack));
+    }
+
+    class Swipes : List<string>, SwipeListener
+    {
+        public void onSwipeLeft() => Add("left");
+        public void onSwipeRight() => Add("right");
+    }
+
+    [Fact]
+    public void OnlyLongFastLevelFlingsTurnThePage()
+    {
+        var swipes = new Swipes();
+        var listener = new OnSwipeTouchListener(swipes);
+        bool fling(float x1, float y1, float x2, float y2, long ms)
+        {
+            listener.OnTouch(null, new MotionEvent(MotionEventActions.Down, x1, y1, 0));
+            return listener.OnTouch(null, new MotionEvent(MotionEventActions.Up, x2, y2, ms));
+        }
+        Assert.False(fling(300, 0, 220, 0, 10));
+        Assert.False(fling(300, 0, 100, 200, 50));
+        Assert.False(fling(300, 0, 100, 0, 1000));
+        Assert.True(fling(300, 0, 100, 199, 100));
+        Assert.True(fling(100, 0, 300, 0, 100));
+        Assert.Equal(new[] { "left", "right" }, swipes);
     }
 }
