@@ -75,7 +75,6 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
         public void SetOnTouchListener(IOnTouchListener listener) => touchListener = listener;
-        public void Invalidate() => OnDraw(new Canvas());
         protected virtual void OnDraw(Canvas canvas)
         {
         }
@@ -193,7 +192,6 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
-        string TitleFormatted { get; }
         bool IsEnabled { get; }
         IMenuItem SetEnabled(bool enabled);
     }
@@ -207,7 +205,6 @@ namespace Android.Views
     class MenuItem : IMenuItem
     {
         public int ItemId { get; set; }
-        public string TitleFormatted { get; set; }
         public bool IsEnabled { get; set; } = true;
 
         public IMenuItem SetEnabled(bool enabled)
@@ -232,7 +229,7 @@ namespace Android.Views
             var host = AndroidHost.Current;
             foreach (var item in host.LoadXml("menu", menuRes).Root.Elements("item"))
             {
-                ((Menu)menu).Items.Add(new MenuItem { ItemId = host.ResourceId("Id", Attr(item, "id")), TitleFormatted = Attr(item, "title") });
+                ((Menu)menu).Items.Add(new MenuItem { ItemId = host.ResourceId("Id", Attr(item, "id")) });
             }
         }
 
