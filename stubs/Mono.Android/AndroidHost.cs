@@ -228,6 +228,11 @@ namespace Android.App
             return find<View>(v => v.Id == id);
         }
 
+        private static int rowOf(AdapterView list, string arg)
+        {
+            return int.TryParse(arg, out int row) && row >= 0 && row < list.Rows.Count ? row : throw new ArgumentException("no row " + arg);
+        }
+
         private Menu optionsMenu()
         {
             var menu = new Menu();
@@ -253,10 +258,12 @@ namespace Android.App
                         findById(arg).PerformClick();
                         break;
                     case "row":
-                        find<AdapterView>().TapRow(int.Parse(arg));
+                        var rows = find<AdapterView>();
+                        rows.TapRow(rowOf(rows, arg));
                         break;
                     case "check":
-                        find<AbsListView>().CheckRow(int.Parse(arg));
+                        var grid = find<AbsListView>();
+                        grid.CheckRow(rowOf(grid, arg));
                         break;
                     case "menu":
                         var list = selecting();

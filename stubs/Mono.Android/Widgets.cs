@@ -111,9 +111,13 @@ namespace Android.Widget
         }
 
         /// <summary>
-        /// Typing a shown value picks it.
+        /// Typing a shown value picks it; a value the picker does not show is refused.
         /// </summary>
-        internal void Type(string text) => Value = Array.IndexOf(displayedValues, text);
+        internal void Type(string text)
+        {
+            int index = Array.IndexOf(displayedValues, text);
+            Value = index >= 0 ? index : throw new ArgumentException("the picker does not show " + text);
+        }
         internal override string Show() => "< " + displayedValues[Value] + " >";
     }
 
