@@ -22,6 +22,9 @@ namespace SharedCode.Orm
         // User entries first, then the primary entry, then the most frequent.
         const string ENTRY_ORDER = " order by IsUser desc, IsPrimary desc, Freq desc, Id";
 
+        // The selected dictionary, else the first one by name.
+        const string CURRENT_DICTIONARY = " from LangDictionary order by IsSelected desc, Name limit 1";
+
         public CedictQuery(string databasePath)
         {
             db = new SQLiteConnection(databasePath);
@@ -39,8 +42,7 @@ namespace SharedCode.Orm
         /// </summary>
         public LangDictionary getCurrentDictionary()
         {
-            var dictionaries = getDictionaries();
-            return dictionaries.FirstOrDefault(d => d.IsSelected) ?? dictionaries.FirstOrDefault()
+            return db.Query<LangDictionary>("select *" + CURRENT_DICTIONARY).FirstOrDefault()
                 ?? new LangDictionary { Code = "", Name = "", IsLatest = true };
         }
 
@@ -61,9 +63,9 @@ namespace SharedCode.Orm
 
         public Word getWord(string text, bool includeUserEntries)
         {
-            string sql = "select * from Cedict where " + headColumn() + " = ? and DictId = ?"
-                + (includeUserEntries ? "" : " and IsUser = 0") + ENTRY_ORDER;
-            return new Word { Text = text, Entries = db.Query<Entry>(sql, text, getCurrentDictionary().Code) };
+            string sql = "select * from Cedict where " + headColumn() + " = ? and DictId = coalesce((select Code"
+                + CURRENT_DICTIONARY + "), '')" + (includeUserEntries ? "" : " and IsUser = 0") + ENTRY_ORDER;
+            return new Word { Text = text, Entries = db.Query<Entry>(sql, text) };
         }
 
         /// <summary>
