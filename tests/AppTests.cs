@@ -80,6 +80,9 @@ public class AppTests
         Assert.Contains("MenuPaste(disabled)", host.Screen());
         Assert.Contains("menu: MenuPaste Language", host.Command("clip 你好，<世界>"));
         Assert.Contains("#webkit 你好 nǐhǎo hello ，< 世界 shìjiè world >", host.Command("menu MenuPaste"));
+        host.Command("back");
+        host.Command("clip 我们很猛");
+        Assert.Contains("#webkit 我们 wǒmen we 很 hěn very 猛", host.Command("menu MenuPaste"));
     }
 
     [Fact]
@@ -88,9 +91,8 @@ public class AppTests
         var host = TestApp.Start();
         Assert.Contains("#webkit 他 tā he 喜欢 xǐhuan to like", host.Command("share 他喜欢"));
         Assert.Contains("#textViewNone", host.Command("back"));
-        host.Command("share ");
-        Assert.IsType<HandleProcessTextIntent>(host.Top);
-        Assert.Equal(2, host.Stack.Count);
+        Assert.Contains("#textViewNone", host.Command("share "));
+        Assert.IsType<MainActivity>(Assert.Single(host.Stack));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using SharedCode;
 using SharedCode.Orm;
 using Xunit;
@@ -56,6 +57,35 @@ public class BookTests
         publications.DeletePublication(book);
         Assert.False(Directory.Exists(epub.getPath()));
         Assert.Equal("a.epub", Assert.Single(publications.getPublications()).FileName);
+    }
+
+    [Fact]
+    public void BooksAreExtractedAndDeletedInsideTheBookFolderAndUnreadableOnesFail()
+    {
+        string outer = TestBooks.NewFolder();
+        Publications.BookStorage = Directory.CreateDirectory(Path.Combine(outer, "books")).FullName;
+        string other = Directory.CreateDirectory(Path.Combine(outer, "other")).FullName;
+        string book(string folder, string name, string id, string drop = null)
+        {
+            TestBooks.Make(Path.Combine(folder, name), id, name);
+            if (drop != null)
+            {
+                using var zip = ZipFile.Open(Path.Combine(folder, name), ZipArchiveMode.Update);
+                zip.GetEntry(drop).Delete();
+            }
+            return name;
+        }
+        Assert.Equal(Path.Combine(Publications.BookStorage, "a1"), new EpubParser(Publications.BookStorage, book(Publications.BookStorage, "a.epub", "urn:../a1")).getPath());
+        Assert.Equal(Path.Combine(other, "b2"), new EpubParser(other, book(other, "b.epub", "urn:../b2")).getPath());
+
+        book(Publications.BookStorage, "c.epub", "urn:..");
+        Assert.Throws<IOException>(() => new EpubParser(Publications.BookStorage, "c.epub"));
+        var publications = new Publications();
+        publications.DeletePublication(publications.getPubByFileName("c.epub"));
+        Assert.True(Directory.Exists(Path.Combine(Publications.BookStorage, "a1")));
+
+        Assert.ThrowsAny<System.Exception>(() => new EpubParser(other, book(other, "d.epub", "urn:d", "OEBPS/content.opf")));
+        Assert.Empty(new EpubParser(other, book(other, "e.epub", "urn:e", "OEBPS/toc.ncx")).chapters);
     }
 
     [Fact]

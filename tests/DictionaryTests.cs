@@ -69,6 +69,13 @@ public class DictionaryTests
     }
 
     [Fact]
+    public void PinyinMarksEachSyllableOnceAndSkipsAStrayColon()
+    {
+        Assert.Equal("nǐmenhǎo", new Entry { Pinyin = "ni3 men hao3" }.PinyinWithTone);
+        Assert.Equal("nǔér", new Entry { Pinyin = "nu3: er2" }.PinyinWithTone);
+    }
+
+    [Fact]
     public void ServerOutOfReachLeavesTheListAndFailsTheDownload()
     {
         var query = NewQuery();

@@ -800,8 +800,8 @@ namespace Android
 			view.Visibility = Android.Views.ViewStates.Visible;
 			view.Animate()
 					.SetDuration((long)duration)
-					.Alpha(show ? toAlpha : 0);
-			view.Visibility = toVisibility;
+					.Alpha(show ? toAlpha : 0)
+					.WithEndAction(new Java.Lang.Runnable(() => view.Visibility = toVisibility));
 		}
 
 		#region SwipeListener

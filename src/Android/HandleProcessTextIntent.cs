@@ -37,10 +37,14 @@ namespace Android
             Bundle extras = this.Intent.Extras;
 
             var text = this.Intent.GetCharSequenceExtra(Intent.ExtraProcessText);
-            // Null or empty text does nothing, and the activity shows no screen of its own.
+            // Null or empty text does nothing, and the activity closes without a screen of its own.
             if (!String.IsNullOrEmpty(text))
             {
                 this.handleText(text);
+            }
+            else
+            {
+                this.Finish();
             }
 
         }

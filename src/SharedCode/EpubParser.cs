@@ -33,7 +33,7 @@ namespace SharedCode
                 // Extract to a directory that matches the titleId
                 string title = publication.Id;
 
-                title = title.Substring(title.LastIndexOf(":") + 1);
+                title = Publications.FolderName(title) ?? throw new IOException("The book's identifier names no folder.");
 
                 tempPath = Path.Combine(tempPath, title);
             }
@@ -64,7 +64,7 @@ namespace SharedCode
                 {
                     string newName = getId();
 
-                    newName = newName.Substring(newName.LastIndexOf(":") + 1);
+                    newName = Publications.FolderName(newName) ?? throw new IOException("The book's identifier names no folder.");
 
                     string newPath = Path.Combine(Directory.GetParent(tempPath).FullName, newName);
 
@@ -78,7 +78,12 @@ namespace SharedCode
             }
             catch (Exception)
             {
-                new Exception("Unable to parse the ePub file");
+                // A book without a readable root file can't be read; one whose toc alone fails, as
+                // one without an NCX toc, still opens, with no chapters.
+                if (spine == null)
+                {
+                    throw new Exception("Unable to parse the ePub file");
+                }
             }
         }
 
@@ -108,7 +113,7 @@ namespace SharedCode
         {
             // 1) Find the root file in the container file
             XmlDocument container = new XmlDocument();
-            XmlTextReader textReader = new XmlTextReader(Path.Combine(tempPath, "META-INF/container.xml"));
+            using XmlTextReader textReader = new XmlTextReader(Path.Combine(tempPath, "META-INF/container.xml"));
             textReader.DtdProcessing = DtdProcessing.Ignore;
             container.Load(textReader);
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(container.NameTable);
@@ -125,7 +130,7 @@ namespace SharedCode
         {
             // 2) Parse the root file
             XmlDocument rootFile = new XmlDocument();
-            XmlTextReader textReader = new XmlTextReader(GetBookFilePath(this.rootFile));
+            using XmlTextReader textReader = new XmlTextReader(GetBookFilePath(this.rootFile));
             textReader.DtdProcessing = DtdProcessing.Ignore;
             rootFile.Load(textReader);
             nsmgr = new XmlNamespaceManager(rootFile.NameTable);
@@ -176,7 +181,7 @@ namespace SharedCode
             // 4) Parse the toc file
             XmlDocument tocFile = new XmlDocument();
 
-            XmlTextReader textReader = new XmlTextReader(Path.Combine(tempPath, fullPath));
+            using XmlTextReader textReader = new XmlTextReader(Path.Combine(tempPath, fullPath));
             textReader.DtdProcessing = DtdProcessing.Ignore;
             tocFile.Load(textReader);
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(tocFile.NameTable);
@@ -218,7 +223,7 @@ namespace SharedCode
         public void replaceChapterFilesForBible()
         {   
             FileStream readStream = new FileStream(Path.Combine(bookStorage,"BIBLE_01.xhtml"), FileMode.Open, FileAccess.Read);
-            FileStream writeStream = new FileStream(GetBookFilePath(rootPath, "BIBLE_01.xhtml"), FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream writeStream = new FileStream(GetBookFilePath(rootPath, "BIBLE_01.xhtml"), FileMode.Create, FileAccess.Write);
             ReadWriteStream(readStream, writeStream);
         }
 
@@ -376,7 +381,7 @@ namespace SharedCode
         {
 
             XmlDocument doc = new XmlDocument();
-            XmlTextReader textReader = new XmlTextReader(GetBookFilePath(relativePath));
+            using XmlTextReader textReader = new XmlTextReader(GetBookFilePath(relativePath));
             textReader.DtdProcessing = DtdProcessing.Ignore;
             doc.Load(textReader);
 

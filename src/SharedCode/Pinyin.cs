@@ -77,7 +77,7 @@ namespace SharedCode
                     else if (pinyins[i] == ':')
                     {
                         // if ':' is found, the preceding u takes an umlaut
-                        if (temp[temp.Length - 1] == 'u')
+                        if (temp.EndsWith("u"))
                             temp = temp.Substring(0, temp.Length - 1) + "ü";
                     }
                     else
@@ -138,6 +138,7 @@ namespace SharedCode
                     }
                 }
                 convertedSentence += temp;
+                temp = "";
             }
 
             // remove trailing white spaces
@@ -373,8 +374,10 @@ namespace SharedCode
             return output;
         }
         /// <summary>
-        /// Returns true as soon as any single character of the main text appears in the traditional
-        /// table. Text containing none of them, including empty text, returns false.
+        /// Returns true when more characters of the main text appear in the traditional table than
+        /// in the simplified one, since some characters of the traditional table, such as 呼 or
+        /// 猛, are common in simplified text too. Text containing none of them, including empty
+        /// text, returns false.
         /// </summary>
         public static bool IsTraditional(string text)
         {
@@ -387,15 +390,18 @@ namespace SharedCode
             text = stripTags.Replace(text, "");
 
             string input = text;
+            int trad = 0;
             for (int i = 0; i < input.Length; i++)
             {
                 char c = input[i];
-                var trad = Traditional.IndexOf(c);
-                // If any character from the traditional table is found
-                if(trad>=0)
-                return true;
+                // Each character from the traditional table counts for, each from the simplified
+                // table against
+                if (Traditional.IndexOf(c) >= 0)
+                    trad++;
+                if (Simplfied.IndexOf(c) >= 0)
+                    trad--;
             }
-            return false;
+            return trad > 0;
         }
 
         /// <summary>

@@ -8,7 +8,8 @@ namespace SharedCode
     public class Publication
     {
         /// <summary>
-        /// The OPF's unique identifier; its part after the last ':' names the extracted folder.
+        /// The OPF's unique identifier; its part after the last ':' names the extracted folder
+        /// (FolderName).
         /// </summary>
         public string Id { get; set; }
         public string FileName { get; set; }
@@ -56,11 +57,23 @@ namespace SharedCode
         public void DeletePublication(Publication publication)
         {
             File.Delete(Path.Combine(BookStorage, publication.FileName));
-            string folder = Path.Combine(BookStorage, publication.Id.Substring(publication.Id.LastIndexOf(':') + 1));
-            if (Directory.Exists(folder))
+            string name = FolderName(publication.Id);
+            string folder = Path.Combine(BookStorage, name ?? "");
+            if (name != null && Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// The name of a book's extracted folder: the part of its id after the last ':', cut to its
+        /// last path segment so that the folder lies inside the book folder; null where that
+        /// names no folder.
+        /// </summary>
+        public static string FolderName(string id)
+        {
+            string name = Path.GetFileName(id.Substring(id.LastIndexOf(':') + 1).TrimEnd('/'));
+            return name == "" || name == "." || name == ".." ? null : name;
         }
 
         private static Publication readPublication(string file)

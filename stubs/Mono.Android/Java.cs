@@ -33,6 +33,16 @@ namespace Java.Lang
         {
         }
     }
+
+    public class Runnable : Object
+    {
+        internal readonly Action Run;
+
+        public Runnable(Action run)
+        {
+            Run = run;
+        }
+    }
 }
 
 namespace Java.IO

@@ -44,6 +44,15 @@ namespace Android.Views
             view.Alpha = value;
             return this;
         }
+
+        /// <summary>
+        /// Nothing is drawn, so the animation ends at once and its end action runs.
+        /// </summary>
+        public ViewPropertyAnimator WithEndAction(Java.Lang.Runnable action)
+        {
+            action.Run();
+            return this;
+        }
     }
 
     public class View : Java.Lang.Object
